@@ -38,6 +38,8 @@ namespace Minesweeper3D
         }
         private void Play(object sender, EventArgs e)
         {
+            // Takes in a number still being typed, as when Enter presses Gioca.
+            ValidateChildren();
             Hide();
             new Minesweeper((int)width.Value, (int)height.Value, (int)depth.Value, (int)mines.Value).Run();
             Show();
