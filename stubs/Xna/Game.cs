@@ -48,7 +48,7 @@ namespace Microsoft.Xna.Framework
             Window.Form.Activate();
             var clock = Stopwatch.StartNew();
             var last = TimeSpan.Zero;
-            while (!exiting && !Window.Form.IsDisposed && Window.Form.Visible)
+            while (true)
             {
                 Application.DoEvents();
                 if (exiting || Window.Form.IsDisposed || !Window.Form.Visible)
