@@ -17,7 +17,8 @@ namespace Minesweeper3D
         public CameraInput(Vector3 InitialPosition, Game g)
         {
             position = InitialPosition;
-            center = g.Window.ClientBounds.Center;
+            // ClientBounds is in screen coordinates; the mouse works in the window's own.
+            center = new Point(g.Window.ClientBounds.Width / 2, g.Window.ClientBounds.Height / 2);
             angle.X = 0;
             angle.Y = MathHelper.Pi;
             // The cursor is held at the window centre so each frame's offset from it is the mouse

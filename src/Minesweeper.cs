@@ -117,7 +117,7 @@ namespace Minesweeper3D
             // TotalTime always advances; the shown clock is TotalTime minus StartTime, which is
             // set on the first revealing left click.
             TotalTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
-            Center = new Vector2(Window.ClientBounds.Center.X, Window.ClientBounds.Center.Y);
+            Center = new Vector2(Window.ClientBounds.Width / 2, Window.ClientBounds.Height / 2);
             try
             {
                 UpdateKeyboard();

@@ -34,10 +34,21 @@ class TestGame : Minesweeper
     /// <summary>Presses the button in one frame and releases it in the next, through the window's events.</summary>
     public void Click(MouseButtons button)
     {
-        foreach (var handler in new[] { "OnMouseDown", "OnMouseUp" })
+        Send(new MouseEventArgs(button, 1, 0, 0, 0), "OnMouseDown", "OnMouseUp");
+    }
+
+    /// <summary>Presses the key in one frame and releases it in the next.</summary>
+    public void Press(Keys key)
+    {
+        Send(new KeyEventArgs(key), "OnKeyDown", "OnKeyUp");
+    }
+
+    void Send(EventArgs args, params string[] handlers)
+    {
+        foreach (var handler in handlers)
         {
             typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(Window.Form, new object[] { new MouseEventArgs(button, 1, 0, 0, 0) });
+                .Invoke(Window.Form, new object[] { args });
             Step();
         }
     }
@@ -64,6 +75,23 @@ public class GameTests
         {
             Assert.Equal("Tempo: 0\nMine: 100", game.Screen);
             Assert.Equal(new[] { 5, 7, 0 }, new[] { game.Seli, game.Selj, game.Selk });
+        }
+    }
+
+    [Fact]
+    public void F5InAWindowAwayFromTheCornerRestartsAimingAtItsCentre()
+    {
+        using (var game = new TestGame(100))
+        {
+            game.Click(MouseButtons.Right);
+            game.Window.Form.Location = new System.Drawing.Point(100, 50);
+            game.Press(Keys.F5);
+            game.Step();
+            Assert.Equal("Tempo: 0\nMine: 100", game.Screen);
+            Assert.Equal(new[] { 5, 7, 0 }, new[] { game.Seli, game.Selj, game.Selk });
+            var mouse = Microsoft.Xna.Framework.Input.Mouse.GetState();
+            var window = game.Window.ClientBounds;
+            Assert.Equal(new[] { window.Width / 2, window.Height / 2 }, new[] { mouse.X, mouse.Y });
         }
     }
 

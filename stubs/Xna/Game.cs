@@ -143,9 +143,14 @@ namespace Microsoft.Xna.Framework
             Form.MouseUp += (sender, e) => SetButton(e.Button, false);
         }
 
+        /// <summary>The client area in screen coordinates.</summary>
         public Rectangle ClientBounds
         {
-            get { return new Rectangle(0, 0, Form.ClientSize.Width, Form.ClientSize.Height); }
+            get
+            {
+                var bounds = Form.RectangleToScreen(Form.ClientRectangle);
+                return new Rectangle(bounds.X, bounds.Y, bounds.Width, bounds.Height);
+            }
         }
 
         void SetButton(MouseButtons button, bool down)
