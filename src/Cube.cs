@@ -49,8 +49,8 @@ namespace Minesweeper3D {
             Vector3 btmRightBack =      shapePosition + new Vector3(1.0f, -1.0f, 1.0f) * shapeSize;
 
             // Normal vectors for each face (needed for lighting / display)
-            Vector3 normalFront =       new Vector3(0.0f, 0.0f, 1.0f) * shapeSize;
-            Vector3 normalBack =        new Vector3(0.0f, 0.0f, -1.0f) * shapeSize;
+            Vector3 normalFront =       new Vector3(0.0f, 0.0f, -1.0f) * shapeSize;
+            Vector3 normalBack =        new Vector3(0.0f, 0.0f, 1.0f) * shapeSize;
             Vector3 normalTop =         new Vector3(0.0f, 1.0f, 0.0f) * shapeSize;
             Vector3 normalBottom =      new Vector3(0.0f, -1.0f, 0.0f) * shapeSize;
             Vector3 normalLeft =        new Vector3(-1.0f, 0.0f, 0.0f) * shapeSize;
