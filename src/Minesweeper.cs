@@ -53,7 +53,7 @@ namespace Minesweeper3D
             // size 2 gives z = -2*10*4 = -80.
             Camera = new CameraInput(new Vector3(0, 10, -size * System.Math.Max(System.Math.Max(grid.Depth, grid.Height), grid.Width) * 4), this);
             Spacing = 1.1f;
-            previousScrollWheelValue = 0;
+            previousScrollWheelValue = Mouse.GetState().ScrollWheelValue;
             // Capacity is only a hint; it uses Width twice rather than Depth, but the list still
             // grows as needed.
             CellList = new SortedList<float, Cell>(grid.Width * grid.Height * grid.Width);
