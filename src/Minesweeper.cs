@@ -48,6 +48,7 @@ namespace Minesweeper3D
             Seli = -1;
             Selj = 0;
             Selk = 0;
+            if (cube != null) cube.Dispose();
             cube = new Cube(new Vector3(size), new Vector3(-1, -1, -1), graphics.GraphicsDevice);
             // Start far enough back along -Z to see the whole block: e.g. a 10x10x10 grid with
             // size 2 gives z = -2*10*4 = -80.
@@ -94,6 +95,7 @@ namespace Minesweeper3D
         public void initializeWorld()
         {
             projectionMatrix = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4, (float)Window.ClientBounds.Width / (float)Window.ClientBounds.Height, 1f, 300f);
+            if (cubeEffect != null) cubeEffect.Dispose();
             cubeEffect = new BasicEffect(GraphicsDevice);
 
             cubeEffect.World = worldMatrix;

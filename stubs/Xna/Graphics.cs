@@ -113,9 +113,11 @@ namespace Microsoft.Xna.Framework.Graphics
         public EffectPass[] Passes = { new EffectPass() };
     }
 
-    public class BasicEffect
+    public class BasicEffect : IDisposable
     {
         public BasicEffect(GraphicsDevice device) { }
+
+        public void Dispose() { }
 
         public Matrix World { get; set; }
         public Matrix View { get; set; }
