@@ -127,23 +127,12 @@ namespace Minesweeper3D
             }
             catch (ExplodedException)
             {
-                Cell[,,] cells = grid.cells;
-                int lengthi = cells.GetUpperBound(0);
-                int lengthm = cells.GetUpperBound(1);
-                int lengthk = cells.GetUpperBound(2);
-                for (int i = cells.GetLowerBound(0); i <= lengthi; i++)
+                foreach (Cell cell in grid.cells)
                 {
-                    for (int m = cells.GetLowerBound(1); m <= lengthm; m++)
-                    {
-                        for (int k = cells.GetLowerBound(2); k <= lengthk; k++)
-                        {
-                            var cell = cells[i, m, k];
-                            cell.pressed = true;
-                            cell.flagged = false;
-                            cell.unlinked = false;
-                            endGame = true;
-                        }
-                    }
+                    cell.pressed = true;
+                    cell.flagged = false;
+                    cell.unlinked = false;
+                    endGame = true;
                 }
             }
             // Runs after input, so clicks act on the selection found by the previous frame's
@@ -164,23 +153,9 @@ namespace Minesweeper3D
             if (!endGame && NumberOfMines - NumberOfUnpressedCells == 0)
             {
                 bool WinTemp = true;
-                Cell cell;
-                Cell[,,] cells = grid.cells;
-                int lengthi = cells.GetUpperBound(0);
-                int lengthm = cells.GetUpperBound(1);
-                int lengthk = cells.GetUpperBound(2);
-                for (int i = cells.GetLowerBound(0); i <= lengthi; i++)
-                {
-                    for (int m = cells.GetLowerBound(1); m <= lengthm; m++)
-                    {
-                        for (int k = cells.GetLowerBound(2); k <= lengthk; k++)
-                        {
-                            cell = cells[i, m, k];
-                            if (cell.flagged && cell.number != -1)
-                                WinTemp = false;
-                        }
-                    }
-                }
+                foreach (Cell cell in grid.cells)
+                    if (cell.flagged && cell.number != -1)
+                        WinTemp = false;
                 if (WinTemp)
                 {
                     endGame = true;
