@@ -94,7 +94,7 @@ namespace Minesweeper3D
 
         public void initializeWorld()
         {
-            projectionMatrix = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4, (float)Window.ClientBounds.Width / (float)Window.ClientBounds.Height, 1f, 300f);
+            projectionMatrix = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4, (float)Window.ClientBounds.Width / Window.ClientBounds.Height, 1f, 300f);
             if (cubeEffect != null) cubeEffect.Dispose();
             cubeEffect = new BasicEffect(GraphicsDevice);
 
